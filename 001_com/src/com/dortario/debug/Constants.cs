@@ -51,5 +51,19 @@ namespace com.dortario.debug
 		NO_DATA_AVAILABLE = 1
 	}
 
+	/// <summary>
+	/// The type byte of every packet header, so the values are part of the wire protocol.
+	/// </summary>
+	public enum PacketType
+	{
+		COMMAND = 0,
+		RESPONSE = 1,
+		ERROR_RESPONSE = 2,
+		EVENT = 3,
+		ERROR_EVENT = 4
+	}
+
 	public delegate void DotNetDebuggerEvent();
+
+	public delegate void PacketReceiveEvent(CommandPacket packet);
 }

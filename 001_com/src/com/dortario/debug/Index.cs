@@ -50,5 +50,27 @@ namespace com.dortario.debug
 				straightValue /= currentDim;
 			}
 		}
+
+		private Index(int[] dims, int[] indices)
+		{
+			this.dims = dims;
+			this.currentIndex = indices;
+		}
+
+		/// <summary>
+		/// Gives the next position, with the last dimension varying fastest. For example, dims
+		/// {2,3} take [0,2] to [1,0]. Past the last position the first index runs out of bounds.
+		/// </summary>
+		public static Index operator ++(Index index)
+		{
+			int[] next = (int[])index.currentIndex.Clone();
+			for (int i = next.Length - 1; i >= 0; i--)
+			{
+				if (++next[i] < index.dims[i] || i == 0)
+					break;
+				next[i] = 0;
+			}
+			return new Index(index.dims, next);
+		}
 	}
 }
