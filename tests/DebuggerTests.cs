@@ -209,6 +209,7 @@ namespace Tests
 			Assert.Contains(Usage, Run(1, "listen", "127.0.0.1", "1", "p"));
 			Assert.Contains(Usage, Run(1, "connect", "127.0.0.1", "port", "p"));
 			Assert.Equal("ERROR: Server mode not implemented", Run(1, "SERVER", "127.0.0.1", "1", "p").Trim());
+			Assert.Contains("ERROR: Could not connect to 127.0.0.1:1.", Run(1, "connect", "127.0.0.1", "1", "p"));
 			NetworkStream socket;
 			Process debugger = Connect("XDWP-HANDSHAKE", out socket);
 			Assert.Equal("ERROR: XDWP handshake expected.", debugger.StandardOutput.ReadToEnd().Trim());
