@@ -86,7 +86,7 @@ namespace com.dortario.debug
 
 			// Server mode exits here, before any socket is opened.
 			if (server)
-				ExitError(String.Format("ERROR: Server mode not implemented"));
+				ExitError("ERROR: Server mode not implemented");
 
 			// CONNECT TO REMOTE HOST
 			NetworkStream socket = null;
@@ -117,13 +117,13 @@ namespace com.dortario.debug
 				dataSocket.ReadCompletely(handshakeIn, 0, handshakeIn.Length);
 				for (int i = 0; i < handshakeOut.Length; i++)
 					if (handshakeOut[i] != handshakeIn[i])
-						ExitError(String.Format("ERROR: XDWP handshake expected."));
+						ExitError("ERROR: XDWP handshake expected.");
 			}
 			catch (Exception e)
 			{
 				Console.WriteLine(e.Message);
 				Console.WriteLine(e.StackTrace);
-				ExitError(String.Format("ERROR: XDWP handshake could not be completed.", host, port));
+				ExitError("ERROR: XDWP handshake could not be completed.");
 			}
 
 			// CREATE .NET DEBUGGER INSTANCE AND REGISTER EVENT HANDLERS
