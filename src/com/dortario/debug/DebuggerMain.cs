@@ -325,7 +325,7 @@ namespace com.dortario.debug
 							{
 								DataStream inStream = packet.DataStream;
 								uint frameID = (uint)inStream.ReadJavaInt();
-								IList variables = (debugger.GetLocalVariables(frameID));
+								IList variables = debugger.GetLocalVariables(frameID);
 								if (variables == null)
 									packetChannel.send(new ErrorPacket(PacketType.ERROR_RESPONSE, packet.ID, ErrorCode.NO_DATA_AVAILABLE));
 								else
@@ -470,8 +470,7 @@ namespace com.dortario.debug
 								outStream.WriteJavaInt(0);
 								uint threadID = debugger.GetBreakpointThreadID();
 								outStream.WriteJavaInt((int)threadID);
-								String threadName = debugger.GetThreadName(threadID);
-								outStream.WriteJavaString(threadName);
+								outStream.WriteJavaString(debugger.GetThreadName(threadID));
 								packetChannel.send(outPacket);
 								break;
 							}
@@ -483,8 +482,7 @@ namespace com.dortario.debug
 								outStream.WriteJavaInt(1);
 								uint threadID = debugger.GetBreakpointThreadID();
 								outStream.WriteJavaInt((int)threadID);
-								String threadName = debugger.GetThreadName(threadID);
-								outStream.WriteJavaString(threadName);
+								outStream.WriteJavaString(debugger.GetThreadName(threadID));
 								packetChannel.send(outPacket);
 								break;
 							}
@@ -502,8 +500,7 @@ namespace com.dortario.debug
 							{
 								// An internal error is sent as an error event carrying
 								// ErrorCode.INTERNAL_ERROR and no other payload.
-								ErrorPacket outPacket = new ErrorPacket(PacketType.ERROR_EVENT, debuggerPacketID++, ErrorCode.INTERNAL_ERROR);
-								packetChannel.send(outPacket);
+								packetChannel.send(new ErrorPacket(PacketType.ERROR_EVENT, debuggerPacketID++, ErrorCode.INTERNAL_ERROR));
 								break;
 							}
 
@@ -549,10 +546,9 @@ namespace com.dortario.debug
 				outStream.WriteJavaLong((long)value.ID);
 				outStream.WriteJavaString(value.Str);
 				outStream.WriteJavaInt(value.Dims.Length);
-				for (int i = 0; i < (value.Dims.Length); i++)
+				for (int i = 0; i < value.Dims.Length; i++)
 				{
-					int dim = value.Dims[i];
-					outStream.WriteJavaInt(dim);
+					outStream.WriteJavaInt(value.Dims[i]);
 				}
 			}
 			else
