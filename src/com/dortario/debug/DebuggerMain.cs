@@ -133,7 +133,7 @@ namespace com.dortario.debug
 			debugger.Exit += new DotNetDebuggerEvent(postExit);
 			debugger.Suspended += new DotNetDebuggerEvent(postSuspend);
 			debugger.BreakPointHit += new DotNetDebuggerEvent(postBreakpointStop);
-			debugger.Step += new DotNetDebuggerEvent(postStop);
+			debugger.Step += new DotNetDebuggerEvent(postStepStop);
 			debugger.InternalError += new DotNetDebuggerEvent(postError);
 
 			// LAUNCH PROGRAM
@@ -186,7 +186,7 @@ namespace com.dortario.debug
 			queue.enqueue(new Event(EventType.INTERNAL_ERROR));
 		}
 
-		private static void postStop()
+		private static void postStepStop()
 		{
 			queue.enqueue(new Event(EventType.STEP_STOP));
 		}
